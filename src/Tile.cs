@@ -1,0 +1,60 @@
+using UnityEngine;
+
+namespace Com.BriroRex.Rush {
+    /// <summary>
+    /// Directions used by Splitter.SetNextDirection; the rest are read by Cube.
+    /// </summary>
+    public enum Directions { BACKWARD, RIGHT, LEFT, DOWN, PREVIOUS }
+    public enum TileType { ARROW, CONVEYOR, SPLITTER, STOPPER }
+
+    public class Tile : MonoBehaviour
+    {
+        [SerializeField]
+        private LayerMask cubeLayer;
+
+        protected TileType type;
+        protected float ratio;
+
+        protected Ray topRay;
+        protected RaycastHit hitCubeInfo;
+
+        protected Cube cubeToInteractWith;
+
+        public TileType Type { get => type; }
+
+        /// <summary>
+        /// Each tile subscribes to the global ticker in Start and unsubscribes in OnDestroy; an
+        /// override must call base for both.
+        /// </summary>
+        protected virtual void Start() {
+            Ticker.OnTick += Ticker_OnTick;
+            Ticker.OnEachFrame += Ticker_OnEachFrame;
+        }
+
+        protected virtual void Update() {
+
+        }
+
+        protected virtual void Ticker_OnTick(){}
+        protected virtual void Ticker_OnEachFrame(float pRatio)
+        {
+            ratio = pRatio;
+        }
+
+        /// <summary>
+        /// The ray starts at the tile's centre and reaches only 0.2 upward, so it hits only a cube
+        /// standing on this tile and not one passing a tile further away.
+        /// </summary>
+        protected virtual bool CheckTop()
+        {
+            topRay = new Ray(transform.position, Vector3.up);
+            return (Physics.Raycast(topRay, out hitCubeInfo, 0.2f, cubeLayer));
+        }
+
+
+        protected virtual void OnDestroy() {
+            Ticker.OnTick -= Ticker_OnTick;
+            Ticker.OnEachFrame -= Ticker_OnEachFrame;
+        }
+    }
+}
