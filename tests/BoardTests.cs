@@ -33,6 +33,17 @@ namespace Com.BriroRex.Rush.Tests
         }
 
         [Fact]
+        public void SlowSpawnerWaitsTwiceNbTickSpawn()
+        {
+            scene.OpenLevel(3);
+            scene.Play();
+            RunTicks(15);
+            Assert.Empty(Cubes);
+            RunTicks(1);
+            Assert.Single(Cubes);
+        }
+
+        [Fact]
         public void CubeGrowsOnItsSpawnerRollsAndLandsFromAFallOnItsHeading()
         {
             scene.OpenLevel(1);
@@ -99,7 +110,7 @@ namespace Com.BriroRex.Rush.Tests
             scene.OpenLevel(3);
             scene.PlaceSolution(3);
             scene.Play();
-            RunTicks(24);
+            RunTicks(32);
             Cube cube = Cubes[0];
             Assert.Equal(new Vector3(9, 1, 0), Rounded(cube.transform.position));
 
@@ -119,7 +130,7 @@ namespace Com.BriroRex.Rush.Tests
             scene.Place(scene.StockButton(3, "Conveyor", 180), new Vector3(10, 0, 0));
             Assert.Equal(new Vector3(10, 0.5f, 0), LevelPart("Player").GetComponentInChildren<Conveyor>().transform.position);
             scene.Play();
-            RunTicks(28);
+            RunTicks(36);
 
             Assert.Equal(new Vector3(11, 1, 0), Rounded(Cubes[0].transform.position));
         }
@@ -162,7 +173,7 @@ namespace Com.BriroRex.Rush.Tests
             scene.OpenLevel(3);
             Teleporter[] teleporters = LevelPart("Tiles").GetComponentsInChildren<Teleporter>();
             scene.Play();
-            RunTicks(18);
+            RunTicks(26);
 
             Assert.Equal(new Vector3(8, 1, 0), Rounded(Cubes[0].transform.position));
             RunTicks(6);
