@@ -102,7 +102,7 @@ namespace UnityEngine
         private static IEnumerable<Collider> Colliders()
         {
             return Host.scene.Where(gameObject => !gameObject.destroyed && gameObject.activeInHierarchy)
-                .SelectMany(gameObject => gameObject.components.OfType<Collider>()).ToList();
+                .SelectMany(gameObject => gameObject.components.OfType<Collider>());
         }
 
         private static void Notify(Collider pCollider, Collider pOther)
