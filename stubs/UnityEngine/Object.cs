@@ -31,7 +31,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T pOriginal, Vector3 pPosition, Quaternion pRotation, Transform pParent) where T : Object
         {
             T copy = Clone(pOriginal, pParent);
-            ((copy as GameObject) ?? ((Component)(Object)copy).gameObject).transform.SetPositionAndRotation(pPosition, pRotation);
+            GameObjectOf(copy).transform.SetPositionAndRotation(pPosition, pRotation);
             return copy;
         }
 
@@ -72,7 +72,7 @@ namespace UnityEngine
         /// </summary>
         private static T Clone<T>(T pOriginal, Transform pParent) where T : Object
         {
-            GameObject source = (pOriginal as GameObject) ?? ((Component)(Object)pOriginal).gameObject;
+            GameObject source = GameObjectOf(pOriginal);
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
             GameObject copy = CopyObject(source, copies);
             copy.name = source.name + "(Clone)";
@@ -87,6 +87,11 @@ namespace UnityEngine
 
             copy.transform.SetParent(pParent, false);
             return (T)copies[pOriginal];
+        }
+
+        private static GameObject GameObjectOf(Object pObject)
+        {
+            return (pObject as GameObject) ?? ((Component)pObject).gameObject;
         }
 
         private static GameObject CopyObject(GameObject pSource, Dictionary<Object, Object> pCopies)
