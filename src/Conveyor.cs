@@ -84,7 +84,7 @@ namespace Com.BriroRex.Rush
         {
             Vector3 originPosition = new Vector3(transform.position.x, transform.position.y + 0.5f, transform.position.z);
             forwardWallRay = new Ray(originPosition, transform.forward);
-            Debug.DrawRay(forwardRay.origin, forwardRay.direction, Color.green, 10);
+            Debug.DrawRay(forwardWallRay.origin, forwardWallRay.direction, Color.green, 10);
             return Physics.Raycast(forwardWallRay, out hitNextWallInfo, 1f, levelDesignLayer);
         }
     }

@@ -256,6 +256,7 @@ namespace Com.BriroRex.Rush
             if (!DEBUG_NO_GAMEOVER && countFall > 2 && !CheckBottom(maxFallDistance))
             {
                 SetModeGameOver();
+                return;
             }
 
             doAction = new DoAction(DoActionFall);

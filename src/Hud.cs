@@ -131,9 +131,9 @@ namespace Com.BriroRex.Rush
             foreach (Collider child in solutionContainer.GetComponentsInChildren<Collider>())
             { 
                 GameObject tileToRemove = child.gameObject;
-                // The Y euler angle is used as the dictionary key as is; a solution tile whose Y
-                // is not exactly 0, 90, 180 or 270 throws KeyNotFoundException.
-                float angle = tileToRemove.transform.rotation.eulerAngles.y;
+                // The Y euler angle is rounded to the nearest right angle, the dictionary key, as
+                // it may read back slightly off.
+                float angle = Mathf.Round(tileToRemove.transform.rotation.eulerAngles.y / 90) * 90 % 360;
 
                 switch (tileToRemove.tag)
                 {
@@ -212,9 +212,9 @@ namespace Com.BriroRex.Rush
                         GameObject tileGroup = Instantiate(groupPrefab, tileHudContainer.transform);
                         tileHudDictionary.Add(indexAngle, tileGroup);
                         tileGroup.GetComponentInChildren<Text>().text = nbTileByAngleDictionary[indexAngle].ToString();
-                        // The camera yaw and a fixed 33 degree offset are added once here; Update
-                        // later replaces this with the stored Z plus the live yaw only.
-                        tileGroup.GetComponentInChildren<Image>().rectTransform.rotation = Quaternion.Euler(0, 0, hudAngle + camera.transform.rotation.eulerAngles.y + 33f);
+                        // A fixed 33 degree offset is added here; Update adds the live camera yaw to
+                        // the stored Z.
+                        tileGroup.GetComponentInChildren<Image>().rectTransform.rotation = Quaternion.Euler(0, 0, hudAngle + 33f);
                         tileImageList.Add(tileGroup.GetComponentInChildren<Image>());
                         tileImageInitalRotationZList.Add(tileGroup.GetComponentInChildren<Image>().rectTransform.rotation.eulerAngles.z);
 

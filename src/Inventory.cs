@@ -111,9 +111,9 @@ namespace Com.BriroRex.Rush
                     // Sits half a unit above the block's centre.
                     currentTile.transform.position = hitBlockInfo.transform.position + new Vector3(0, 0.5f, 0);
                     TileType currentType = currentTile.GetComponent<Tile>().Type;
-                    // Read from the tile's transform, so the angle sent out matches the key the
-                    // panel used.
-                    float currentAngle = currentTile.transform.rotation.eulerAngles.y;
+                    // Read from the tile's transform and rounded to the right angle, so the angle
+                    // sent out matches the key the panel used.
+                    float currentAngle = Mathf.Round(currentTile.transform.rotation.eulerAngles.y / 90) * 90 % 360;
 
                     // Placement happens on mouse release, so the held tile sticks to the block
                     // under the cursor at that moment.
@@ -142,7 +142,7 @@ namespace Com.BriroRex.Rush
                     bool canBeDeleted = hitTileInfo.transform.tag == "Arrow" || hitTileInfo.transform.tag == "Conveyor" || hitTileInfo.transform.tag == "Splitter" || hitTileInfo.transform.tag == "Stopper";
                     if (Input.GetMouseButtonDown(0) && canBeDeleted)
                     {
-                        OnTileRemoved(hitTileInfo.transform.GetComponent<Tile>().Type, hitTileInfo.transform.rotation.eulerAngles.y);
+                        OnTileRemoved(hitTileInfo.transform.GetComponent<Tile>().Type, Mathf.Round(hitTileInfo.transform.rotation.eulerAngles.y / 90) * 90 % 360);
                         tilePlacedList.Remove(hitTileInfo.transform.gameObject);
                         Destroy(hitTileInfo.collider.gameObject);
                     }
@@ -160,7 +160,7 @@ namespace Com.BriroRex.Rush
             // remove each tile instance on inventory
             foreach (GameObject tileToRemove in tilePlacedList)
             {
-                OnTileRemoved(tileToRemove.GetComponent<Tile>().Type, tileToRemove.transform.rotation.eulerAngles.y);
+                OnTileRemoved(tileToRemove.GetComponent<Tile>().Type, Mathf.Round(tileToRemove.transform.rotation.eulerAngles.y / 90) * 90 % 360);
                 Destroy(tileToRemove);
             }
 

@@ -69,15 +69,27 @@ namespace Com.BriroRex.Rush.Tests
             float turn = Mathf.Clamp(camera.rotation.eulerAngles.y - yaw, -360, 360);
             Assert.Equal(45, turn, 1);
             Assert.Equal((iconAngle + turn) % 360, icon.rotation.eulerAngles.z, 1);
+
+            // Opened again under the turned camera, the icon keeps its angle to the yaw.
+            GameScene.Click(scene.HudPart<Button>("Menu"));
+            GameScene.Click(scene.HudPart<Button>("Pause", "Quit"));
+            scene.Frame();
+            scene.OpenLevel(1);
+            icon = scene.StockButtons[0].GetComponentInChildren<Image>().rectTransform;
+            scene.Frame();
+            float drift = (icon.rotation.eulerAngles.z - camera.rotation.eulerAngles.y - iconAngle + yaw + 720) % 360;
+            Assert.True(drift < 0.1f || drift > 359.9f, $"drift {drift}");
         }
 
-        [Fact]
-        public void StockHasOneButtonPerTileTypeAndAngleOfTheSolution()
+        [Theory]
+        [InlineData(1, "Arrow 2, Splitter 1")]
+        [InlineData(3, "Conveyor 1")]
+        public void StockHasOneButtonPerTileTypeAndAngleOfTheSolution(int pLevel, string pStock)
         {
-            scene.OpenLevel(1);
+            scene.OpenLevel(pLevel);
             scene.Frame();
 
-            Assert.Equal("Arrow 2, Splitter 1", scene.StockLabels);
+            Assert.Equal(pStock, scene.StockLabels);
             Assert.Empty(LevelPart("Solution").GetComponentsInChildren<Collider>());
         }
 
@@ -118,16 +130,19 @@ namespace Com.BriroRex.Rush.Tests
             Assert.Equal("Arrow 2, Splitter 0", scene.StockLabels);
         }
 
-        [Fact]
-        public void ClickOnAPlacedTileGivesItBack()
+        [Theory]
+        [InlineData(1, "Splitter", "Arrow 2, Splitter 1")]
+        [InlineData(3, "Conveyor", "Conveyor 1")]
+        public void ClickOnAPlacedTileGivesItBack(int pLevel, string pTag, string pStock)
         {
-            scene.OpenLevel(1);
-            scene.Place(scene.StockButton(1, "Splitter", 0), new Vector3(2, 0, 2));
+            scene.OpenLevel(pLevel);
+            Transform tile = scene.Solution(pLevel).First(solutionTile => solutionTile.tag == pTag);
+            scene.Place(scene.StockButton(pLevel, pTag, tile.rotation.eulerAngles.y), tile.position - new Vector3(0, 0.5f, 0));
             Input.SetMouseButtonDown(0);
             scene.Frame();
             scene.Frame();
 
-            Assert.Equal("Arrow 2, Splitter 1", scene.StockLabels);
+            Assert.Equal(pStock, scene.StockLabels);
             Assert.Empty(LevelPart("Player").GetComponentsInChildren<Tile>());
         }
 
@@ -163,20 +178,22 @@ namespace Com.BriroRex.Rush.Tests
             Assert.True(scene.HudPart<Toggle>("PlayPause").isOn && Ticker.OnPause && !Ticker.PlayerLose);
         }
 
-        [Fact]
-        public void RetryGivesTheTilesBackOnlyFromAPausedEmptyBoard()
+        [Theory]
+        [InlineData(2, "Stopper")]
+        [InlineData(3, "Conveyor")]
+        public void RetryGivesTheTilesBackOnlyFromAPausedEmptyBoard(int pLevel, string pTag)
         {
-            scene.OpenLevel(2);
-            scene.PlaceSolution(2);
+            scene.OpenLevel(pLevel);
+            scene.PlaceSolution(pLevel);
             scene.Play();
             RunTicks(9);
             GameScene.Click(scene.HudPart<Button>("Retry"));
             scene.Frame();
-            Assert.Equal("Stopper 0", scene.StockLabels);
+            Assert.Equal(pTag + " 0", scene.StockLabels);
 
             GameScene.Click(scene.HudPart<Button>("Retry"));
             scene.Frame();
-            Assert.Equal("Stopper 1", scene.StockLabels);
+            Assert.Equal(pTag + " 1", scene.StockLabels);
             Assert.Empty(LevelPart("Player").GetComponentsInChildren<Tile>());
         }
 

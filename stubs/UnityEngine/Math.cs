@@ -82,9 +82,8 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
         /// <summary>
-        /// Degrees in 0 to 360, Z then X then Y as in Quaternion.Euler; a value within a
-        /// thousandth of a degree of a whole one is that whole one, so right angles come out
-        /// exact.
+        /// Degrees in 0 to 360, Z then X then Y as in Quaternion.Euler, with the float error
+        /// of the conversion left in.
         /// </summary>
         public Vector3 eulerAngles
         {
@@ -148,7 +147,7 @@ namespace UnityEngine
 
         private static float Degrees(float pRadians)
         {
-            double degrees = Math.Round(pRadians * 180.0 / Math.PI, 3) % 360;
+            double degrees = (pRadians * 180.0 / Math.PI) % 360;
             return (float)(degrees < 0 ? degrees + 360 : degrees) + 0f;
         }
     }
@@ -160,6 +159,7 @@ namespace UnityEngine
 
         public static float Sin(float pValue) => MathF.Sin(pValue);
         public static float Sqrt(float pValue) => MathF.Sqrt(pValue);
+        public static float Round(float pValue) => MathF.Round(pValue);
         public static float Clamp(float pValue, float pMin, float pMax) => Math.Clamp(pValue, pMin, pMax);
         public static float Clamp01(float pValue) => Math.Clamp(pValue, 0f, 1f);
     }
