@@ -97,7 +97,6 @@ namespace Com.BriroRex.Rush
                 {
                     currentTile.SetActive(true);
 
-                    Ray secondRay = new Ray(hitBlockInfo.transform.position, Vector3.up);
                     // A tile other than the held one above the block blocks placement there; the
                     // held tile itself may be hit once it sits on the block.
                     if (Physics.Raycast(hitBlockInfo.transform.position, Vector3.up, out RaycastHit hitTileInfo, 1, tileLayer))
