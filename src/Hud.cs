@@ -218,11 +218,9 @@ namespace Com.BriroRex.Rush
                         tileImageList.Add(tileGroup.GetComponentInChildren<Image>());
                         tileImageInitalRotationZList.Add(tileGroup.GetComponentInChildren<Image>().rectTransform.rotation.eulerAngles.z);
 
-                        // buttonTileType is copied per pass so each listener keeps its own type;
-                        // indexAngle is already declared inside the loop, so each closure has its
-                        // own angle.
-                        TileType buttonTileType = tileType;
-                        tileGroup.GetComponent<Button>().onClick.AddListener( delegate{GetTile(buttonTileType, indexAngle);});
+                        // tileType and indexAngle are declared inside the loops, so each listener
+                        // keeps its own type and angle.
+                        tileGroup.GetComponent<Button>().onClick.AddListener( delegate{GetTile(tileType, indexAngle);});
                     }
                 }
             }
