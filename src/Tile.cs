@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Com.BriroRex.Rush {
     /// <summary>
-    /// Directions used by Splitter.SetNextDirection; the rest are read by Cube.
+    /// Directions for Cube.SetNextDirection: Splitter gives RIGHT and LEFT, Cube the rest.
     /// </summary>
     public enum Directions { BACKWARD, RIGHT, LEFT, DOWN, PREVIOUS }
     public enum TileType { ARROW, CONVEYOR, SPLITTER, STOPPER }
