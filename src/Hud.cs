@@ -131,9 +131,7 @@ namespace Com.BriroRex.Rush
             foreach (Collider child in solutionContainer.GetComponentsInChildren<Collider>())
             { 
                 GameObject tileToRemove = child.gameObject;
-                // The Y euler angle is rounded to the nearest right angle, the dictionary key, as
-                // it may read back slightly off.
-                float angle = Mathf.Round(tileToRemove.transform.rotation.eulerAngles.y / 90) * 90 % 360;
+                float angle = Tile.RightAngle(tileToRemove.transform.rotation.eulerAngles.y);
 
                 switch (tileToRemove.tag)
                 {

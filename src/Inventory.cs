@@ -112,7 +112,7 @@ namespace Com.BriroRex.Rush
                     TileType currentType = currentTile.GetComponent<Tile>().Type;
                     // Read from the tile's transform and rounded to the right angle, so the angle
                     // sent out matches the key the panel used.
-                    float currentAngle = Mathf.Round(currentTile.transform.rotation.eulerAngles.y / 90) * 90 % 360;
+                    float currentAngle = Tile.RightAngle(currentTile.transform.rotation.eulerAngles.y);
 
                     // Placement happens on mouse release, so the held tile sticks to the block
                     // under the cursor at that moment.
@@ -141,7 +141,7 @@ namespace Com.BriroRex.Rush
                     bool canBeDeleted = hitTileInfo.transform.tag == "Arrow" || hitTileInfo.transform.tag == "Conveyor" || hitTileInfo.transform.tag == "Splitter" || hitTileInfo.transform.tag == "Stopper";
                     if (Input.GetMouseButtonDown(0) && canBeDeleted)
                     {
-                        OnTileRemoved(hitTileInfo.transform.GetComponent<Tile>().Type, Mathf.Round(hitTileInfo.transform.rotation.eulerAngles.y / 90) * 90 % 360);
+                        OnTileRemoved(hitTileInfo.transform.GetComponent<Tile>().Type, Tile.RightAngle(hitTileInfo.transform.rotation.eulerAngles.y));
                         tilePlacedList.Remove(hitTileInfo.transform.gameObject);
                         Destroy(hitTileInfo.collider.gameObject);
                     }
@@ -159,7 +159,7 @@ namespace Com.BriroRex.Rush
             // remove each tile instance on inventory
             foreach (GameObject tileToRemove in tilePlacedList)
             {
-                OnTileRemoved(tileToRemove.GetComponent<Tile>().Type, Mathf.Round(tileToRemove.transform.rotation.eulerAngles.y / 90) * 90 % 360);
+                OnTileRemoved(tileToRemove.GetComponent<Tile>().Type, Tile.RightAngle(tileToRemove.transform.rotation.eulerAngles.y));
                 Destroy(tileToRemove);
             }
 

@@ -23,6 +23,15 @@ namespace Com.BriroRex.Rush {
         public TileType Type { get => type; }
 
         /// <summary>
+        /// A Y angle as the panel keys its stock: rounded to the nearest right angle, in 0 to 270,
+        /// as an angle read back from a rotation may be slightly off.
+        /// </summary>
+        public static float RightAngle(float pAngleY)
+        {
+            return Mathf.Round(pAngleY / 90) * 90 % 360;
+        }
+
+        /// <summary>
         /// Each tile subscribes to the global ticker in Start and unsubscribes in OnDestroy; an
         /// override must call base for both.
         /// </summary>
