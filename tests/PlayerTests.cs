@@ -136,8 +136,7 @@ namespace Com.BriroRex.Rush.Tests
         public void ClickOnAPlacedTileGivesItBack(int pLevel, string pTag, string pStock)
         {
             scene.OpenLevel(pLevel);
-            Transform tile = scene.Solution(pLevel).First(solutionTile => solutionTile.tag == pTag);
-            scene.Place(scene.StockButton(pLevel, pTag, tile.rotation.eulerAngles.y), tile.position - new Vector3(0, 0.5f, 0));
+            scene.PlaceSolutionTile(pLevel, scene.Solution(pLevel).First(tile => tile.tag == pTag));
             Input.SetMouseButtonDown(0);
             scene.Frame();
             scene.Frame();
